@@ -14,10 +14,17 @@ namespace iwZipHttpServer
             _listener = new HttpListener();
 
 			// This fixes 19.1 Thunderbird Defect where if the same IWL is resend sometimes a 'request time out' response was sent
-            _listener.TimeoutManager.RequestQueue = new TimeSpan(0, 0, 10);
-            _listener.TimeoutManager.HeaderWait = new TimeSpan(0, 0, 3);
-            _listener.TimeoutManager.EntityBody = new TimeSpan(0, 0, 3);
-            _listener.TimeoutManager.IdleConnection = new TimeSpan(0, 0, 3);
+            try
+            {
+                _listener.TimeoutManager.RequestQueue = new TimeSpan(0, 0, 10);
+                _listener.TimeoutManager.HeaderWait = new TimeSpan(0, 0, 3);
+                _listener.TimeoutManager.EntityBody = new TimeSpan(0, 0, 3);
+                _listener.TimeoutManager.IdleConnection = new TimeSpan(0, 0, 3);
+            }
+            catch (NotImplementedException)
+            {
+                // Mono's HttpListener has no TimeoutManager
+            }
         }
 
         public void PrefixesAdd(string value)

@@ -1,0 +1,9 @@
+namespace iwZipHttpServer
+{
+	public enum EHttpServerRequest
+	{
+		LaunchIWL,
+		LaunchPostIWL,
+		CheckTaskStatus
+	}
+}

@@ -1,0 +1,9 @@
+namespace iwZipHttpServer
+{
+	public enum HttpServerType
+	{
+		FullServer,
+		IconServerSingleUse,
+		IWLServer
+	}
+}

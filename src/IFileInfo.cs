@@ -1,0 +1,9 @@
+using System;
+
+namespace iwZipHttpServer
+{
+	public interface IFileInfo
+	{
+		DateTime LastWriteTime { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace iwZipHttpServer
+{
+	public interface IHttpListenerContext
+	{
+		IHttpListenerRequest Request { get; }
+
+		IHttpListenerResponse Response { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace iwZipHttpServer
+{
+	public interface IResponseHandlerNotify
+	{
+		event WHttpServerRequestEventHandler Request;
+	}
+}

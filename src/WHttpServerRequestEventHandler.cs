@@ -1,0 +1,4 @@
+namespace iwZipHttpServer
+{
+	public delegate void WHttpServerRequestEventHandler(object sender, WHttpServerRequestEventArgs e);
+}
