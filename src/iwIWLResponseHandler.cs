@@ -252,21 +252,35 @@ namespace iwZipHttpServer
 						return false;
 					}
 
-					var remoteProcess = System.Diagnostics.Process.GetProcessById(pid);
-					if (remoteProcess == null)
+					System.Diagnostics.Process remoteProcess = null;
+					try
 					{
-						logger.Warn("remote end point process not resolvable, assume request is out of session");
-						return false;
+						remoteProcess = System.Diagnostics.Process.GetProcessById(pid);
+					}
+					catch (ArgumentException)
+					{
+						// The process has exited since its port was looked up
 					}
 
-					var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-					if (remoteProcess.SessionId != 0 && currentProcess.SessionId != remoteProcess.SessionId)
+					using (remoteProcess)
 					{
-						logger.Warn("remote end point process is out of session, request is ignored");
-						return false;
-					}
+						if (remoteProcess == null)
+						{
+							logger.Warn("remote end point process not resolvable, assume request is out of session");
+							return false;
+						}
 
-					logger.Debug(string.Format("received request from pid: {0}, current pid: {1}, session id: {2}", remoteProcess.Id, currentProcess.Id, remoteProcess.SessionId));
+						using (var currentProcess = System.Diagnostics.Process.GetCurrentProcess())
+						{
+							if (remoteProcess.SessionId != 0 && currentProcess.SessionId != remoteProcess.SessionId)
+							{
+								logger.Warn("remote end point process is out of session, request is ignored");
+								return false;
+							}
+
+							logger.Debug(string.Format("received request from pid: {0}, current pid: {1}, session id: {2}", remoteProcess.Id, currentProcess.Id, remoteProcess.SessionId));
+						}
+					}
 				} else
 				{
 					throw new NotSupportedException("interface IHttpListenerRequestEx is not supported");
@@ -352,9 +366,9 @@ namespace iwZipHttpServer
 						bRet = true;
 					}
 				}
-			} catch
+			} catch (Exception ex)
 			{
-				/* Ignore any exceptions */
+				Log.PublishException(ExceptionType.WeldavoSoftware, ex, ex.Message);
 			}
 
 			logger.TraceExit();
