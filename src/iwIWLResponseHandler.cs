@@ -262,24 +262,22 @@ namespace iwZipHttpServer
 						// The process has exited since its port was looked up
 					}
 
-					using (remoteProcess)
+					if (remoteProcess == null)
 					{
-						if (remoteProcess == null)
+						logger.Warn("remote end point process not resolvable, assume request is out of session");
+						return false;
+					}
+
+					using (remoteProcess)
+					using (var currentProcess = System.Diagnostics.Process.GetCurrentProcess())
+					{
+						if (remoteProcess.SessionId != 0 && currentProcess.SessionId != remoteProcess.SessionId)
 						{
-							logger.Warn("remote end point process not resolvable, assume request is out of session");
+							logger.Warn("remote end point process is out of session, request is ignored");
 							return false;
 						}
 
-						using (var currentProcess = System.Diagnostics.Process.GetCurrentProcess())
-						{
-							if (remoteProcess.SessionId != 0 && currentProcess.SessionId != remoteProcess.SessionId)
-							{
-								logger.Warn("remote end point process is out of session, request is ignored");
-								return false;
-							}
-
-							logger.Debug(string.Format("received request from pid: {0}, current pid: {1}, session id: {2}", remoteProcess.Id, currentProcess.Id, remoteProcess.SessionId));
-						}
+						logger.Debug(string.Format("received request from pid: {0}, current pid: {1}, session id: {2}", remoteProcess.Id, currentProcess.Id, remoteProcess.SessionId));
 					}
 				} else
 				{
