@@ -57,14 +57,14 @@ namespace iwZipHttpServer
 			Initialize();
 		}
 
-		public iwIWLResponseHandler(IIWLProcessCache p, ILogWrapper log)
+		public iwIWLResponseHandler(IIWLProcessCache processCache, ILogWrapper log)
 		{
-			this._processCache = p;
+			this._processCache = processCache;
 			this.logger = log;
 
 			Initialize();
 
-			_shellLaunchIwl = p != null;
+			_shellLaunchIwl = processCache != null;
 		}
 
 		private void Initialize()
