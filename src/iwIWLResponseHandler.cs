@@ -319,7 +319,7 @@ namespace iwZipHttpServer
 
 						if (e.Handled)
 						{
-							cookie = ((object)context.ObjectByName("weldaVo.TaskCookie"))?.ToString();
+							cookie = context.ObjectByName("weldaVo.TaskCookie")?.ToString();
 							bRet = true;
 						}
 					}
@@ -360,7 +360,7 @@ namespace iwZipHttpServer
 
 					if (e.Handled)
 					{
-						cookie = ((object)context.ObjectByName("weldaVo.TaskCookie"))?.ToString();
+						cookie = context.ObjectByName("weldaVo.TaskCookie")?.ToString();
 						bRet = true;
 					}
 				}
@@ -411,7 +411,7 @@ namespace iwZipHttpServer
 
 					Request?.Invoke(this, e);
 
-					if (e.Handled && ((object)context.ObjectByName("weldaVo.TaskStatus")).ToInteger(out result))
+					if (e.Handled && context.ObjectByName("weldaVo.TaskStatus").ToInteger(out result))
 					{
 						running = result == 0;
 						bRet = true;
