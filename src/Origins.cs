@@ -11,7 +11,7 @@ namespace iwZipHttpServer
 	{
 		private static string[] AllowedOrigins()
 		{
-			string value = RegistryHandler.GetStringValue(Registry.CurrentUser, $"Software\\weldaVo\\Work\\10.0\\Client\\", "AllowedOrigins", "*");
+			string value = RegistryHandler.GetStringValue(Registry.CurrentUser, "Software\\weldaVo\\Work\\10.0\\Client\\", "AllowedOrigins", "*");
 			return value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 

@@ -71,10 +71,8 @@ namespace iwZipHttpServer
 		{
 			sPingResponse = PING_RESPONSE.Replace("{0}", WAssemblyWrapper.GetExecutingAssembly_Version());
 
-			bool flag;
-			var value = RegistryHandler.GetStringValue(Registry.CurrentUser, $"Software\\weldaVo\\Work\\10.0\\Client\\", "ShellLaunchIWL", "0");
-			value.ToBoolean(out flag);
-			_shellLaunchIwl = flag; // Default is to use new framework...
+			var value = RegistryHandler.GetStringValue(Registry.CurrentUser, "Software\\weldaVo\\Work\\10.0\\Client\\", "ShellLaunchIWL", "0");
+			value.ToBoolean(out _shellLaunchIwl); // Default is to use new framework...
 		}
 
 		public bool IsHandledCall(string filename)
